@@ -75,9 +75,9 @@ namespace SAMOScan
                     MethodCallLogging.LogToFile = true;
                 }
 
-                for (int i = 0; i < startupArguments.Count; i++)
+                foreach (string argument in startupArguments.Keys)
                 {
-                    MethodCallLogging.LogEntry(mid, $"Startup argument: {StartupParameters[i]}");
+                    MethodCallLogging.LogEntry(mid, $"Startup argument: {argument}");
                 }
 
                 if (!startupArguments.ContainsKey("-NoUI"))
@@ -96,8 +96,8 @@ namespace SAMOScan
                     this.TwainDriver = new Drivers.TWAIN.TwainDriver();
                     this.TwainDriver.EventInvoked += OnEventInvoked;
 
-                    // Blocks this startup handler until a command ends the loop, which the Scan
-                    // command and any failed command both do.
+                    // Blocks this startup handler until a command ends the loop, which the Scan and
+                    // Shutdown commands and any failed command do.
                     ConsoleReadLoop();
 
                     if (this.DebugCOM)
@@ -212,7 +212,7 @@ namespace SAMOScan
 
         /// <summary>
         /// Returns true to end the read loop. That happens after Scan, whose result arrives later
-        /// through ScanEnd, and after any exception. Blank lines, undeserialisable lines,
+        /// through ScanEnd, after Shutdown, and after any exception. Blank lines, undeserialisable lines,
         /// non-Command messages and unknown actions are ignored, and reading continues.
         /// </summary>
         private bool ProcessConsoleData(string data)
@@ -271,6 +271,9 @@ namespace SAMOScan
                                 MethodCallLogging.LogEntry(mid, "Vypnutie scanu.");
 
                                 Shutdown();
+
+                                // Shutdown only queues; it runs once the loop has stopped.
+                                return true;
                             }
                         }
                     }
