@@ -16,6 +16,8 @@ namespace ISSAMO.Core
     /// </summary>
     public static class MethodCallLogging
     {
+        #region Public methods
+
         public static bool Enabled { get; set; }
 
         public static bool LogToConsole { get; set; }
@@ -37,6 +39,10 @@ namespace ISSAMO.Core
             Write(mid, $"{exception.Message} {exception.StackTrace}".Replace(Environment.NewLine, " "));
         }
 
+        #endregion
+
+        #region Private methods
+
         private static void Write(MethodID mid, string text)
         {
             if (!Enabled)
@@ -56,5 +62,7 @@ namespace ISSAMO.Core
                 File.AppendAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MethodCallLog.txt"), line + Environment.NewLine);
             }
         }
+
+        #endregion
     }
 }

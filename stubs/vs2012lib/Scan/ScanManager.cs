@@ -12,6 +12,8 @@ namespace vs2012lib.Scan
     /// </summary>
     public class ScanManager
     {
+        #region Public methods
+
         /// <summary>
         /// The connected device's ID; null before ConnectDevice.
         /// </summary>
@@ -61,6 +63,10 @@ namespace vs2012lib.Scan
             return new DMSFile(File.ReadAllBytes(job.Files[0]));
         }
 
+        #endregion
+
+        #region Private methods
+
         protected void CheckConnected()
         {
             if (this.DeviceID == null)
@@ -68,5 +74,7 @@ namespace vs2012lib.Scan
                 throw new InvalidOperationException("Nie je pripojený žiadny scanner.");
             }
         }
+
+        #endregion
     }
 }

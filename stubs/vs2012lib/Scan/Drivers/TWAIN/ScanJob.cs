@@ -15,10 +15,16 @@ namespace vs2012lib.Scan.Drivers.TWAIN
     /// </summary>
     public class ScanJob
     {
+        #region Attributes
+
         private readonly ScanDeviceHandling handling;
         private readonly ScanFormat format;
         private readonly int dpi;
         private readonly ScanColorMode colorMode;
+
+        #endregion
+
+        #region Constructors and destructors
 
         internal ScanJob(ScanDeviceHandling handling, ScanFormat format, int dpi, ScanColorMode colorMode)
         {
@@ -27,6 +33,10 @@ namespace vs2012lib.Scan.Drivers.TWAIN
             this.dpi = dpi;
             this.colorMode = colorMode;
         }
+
+        #endregion
+
+        #region Public methods
 
         public List<string> Files { get; } = new List<string>();
 
@@ -78,6 +88,10 @@ namespace vs2012lib.Scan.Drivers.TWAIN
             this.EventInvoked?.Invoke(new EventStack(this, EventType.ScanEnd, this));
         }
 
+        #endregion
+
+        #region Private methods
+
         private string NewFile()
         {
             string path = Path.Combine(Path.GetTempPath(), $"{Guid.NewGuid()}.{this.format.ToString().ToLowerInvariant()}");
@@ -90,5 +104,7 @@ namespace vs2012lib.Scan.Drivers.TWAIN
             encoder.Frames.Add(BitmapFrame.Create(page));
             encoder.Save(stream);
         }
+
+        #endregion
     }
 }
