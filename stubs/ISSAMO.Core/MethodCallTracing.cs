@@ -10,22 +10,16 @@ namespace ISSAMO.Core
     /// </summary>
     public class MethodID
     {
-        public MethodID(string typeName, string methodName, long id)
+        private readonly string name;
+
+        public MethodID(string name)
         {
-            this.TypeName = typeName;
-            this.MethodName = methodName;
-            this.ID = id;
+            this.name = name;
         }
-
-        public string TypeName { get; }
-
-        public string MethodName { get; }
-
-        public long ID { get; }
 
         public override string ToString()
         {
-            return $"{this.TypeName}.{this.MethodName}#{this.ID}";
+            return this.name;
         }
     }
 
@@ -38,7 +32,7 @@ namespace ISSAMO.Core
         /// </summary>
         public static MethodID GetMethodNameWithID(object caller, [CallerMemberName] string methodName = "")
         {
-            return new MethodID(caller.GetType().Name, methodName, Interlocked.Increment(ref lastID));
+            return new MethodID($"{caller.GetType().Name}.{methodName}#{Interlocked.Increment(ref lastID)}");
         }
     }
 }
