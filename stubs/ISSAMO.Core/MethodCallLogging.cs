@@ -11,8 +11,9 @@ namespace ISSAMO.Core
     }
 
     /// <summary>
-    /// Writes one line an entry while Enabled: to standard error, which leaves standard output to
-    /// the console protocol, and to MethodCallLog.txt in the program's folder.
+    /// Writes one line an entry while Enabled: with LogToConsole to standard error, which leaves
+    /// standard output to the console protocol; with LogToFile to MethodCallLog.txt in the
+    /// program's folder.
     /// </summary>
     public static class MethodCallLogging
     {
