@@ -97,7 +97,7 @@ namespace SAMOScan
                     this.TwainDriver.EventInvoked += OnEventInvoked;
 
                     // Blocks this startup handler until a command ends the loop, which the Scan and
-                    // Shutdown commands and any failed command do.
+                    // Shutdown commands and any failed command do, or until input is closed.
                     ConsoleReadLoop();
 
                     if (this.DebugCOM)
@@ -192,9 +192,15 @@ namespace SAMOScan
         {
             while (true)
             {
-                // ReadLine returns null once input is closed; that counts as blank, so the loop
-                // keeps polling every 20 ms.
                 string consoleData = System.Console.ReadLine();
+
+                // ReadLine returns null once input is closed; with no more commands to come, the
+                // program ends as on Shutdown.
+                if (consoleData == null)
+                {
+                    Shutdown();
+                    break;
+                }
 
                 if (ProcessConsoleData(consoleData))
                 {

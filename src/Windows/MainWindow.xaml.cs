@@ -121,7 +121,8 @@ namespace SAMOScan.Windows
 
                     configuration.AppSettings.Settings["ScanDeviceHandling"].Value = (string)this.ScanStyles.SelectedValue;
                     configuration.AppSettings.Settings["ScanFormat"].Value = (string)this.OutputFormat.SelectedValue;
-                    configuration.AppSettings.Settings["DPI"].Value = this.DPI.SelectedValue.ToString();
+                    // A DPI missing from the list leaves nothing selected; the stored value is kept.
+                    configuration.AppSettings.Settings["DPI"].Value = this.DPI.SelectedValue?.ToString() ?? configuration.AppSettings.Settings["DPI"].Value;
                     configuration.AppSettings.Settings["InColor"].Value = (string)this.InColor.SelectedValue;
                     configuration.AppSettings.Settings["SavePath"].Value = this.SavePath.Text;
 
@@ -234,6 +235,12 @@ namespace SAMOScan.Windows
 
                 // The save dialog opens only after the device has finished scanning.
                 string filePath = SaveFile();
+
+                // A cancelled dialog keeps its notice, and nothing is written.
+                if (string.IsNullOrEmpty(filePath))
+                {
+                    return;
+                }
 
                 TFile.Instance.Create_File_From_DMSFile1(filePath, scanResult);
 
@@ -522,13 +529,14 @@ namespace SAMOScan.Windows
             {
                 if(configuration != null)
                 {
-                    // Asks to save only when a selection differs from the loaded config values.
+                    // Asks to save only when a selection differs from the loaded config values. An
+                    // empty selection or a missing key reads as null.
                     if (
-                         ((string)this.ScanStyles.SelectedValue) != configuration.AppSettings.Settings["ScanDeviceHandling"].Value ||
-                         ((string)this.OutputFormat.SelectedValue) != configuration.AppSettings.Settings["ScanFormat"].Value ||
-                         this.DPI.SelectedValue.ToString() != configuration.AppSettings.Settings["DPI"].Value ||
-                         ((string)this.InColor.SelectedValue) != configuration.AppSettings.Settings["InColor"].Value ||
-                         this.SavePath.Text != configuration.AppSettings.Settings["SavePath"].Value
+                         ((string)this.ScanStyles.SelectedValue) != configuration.AppSettings.Settings["ScanDeviceHandling"]?.Value ||
+                         ((string)this.OutputFormat.SelectedValue) != configuration.AppSettings.Settings["ScanFormat"]?.Value ||
+                         this.DPI.SelectedValue?.ToString() != configuration.AppSettings.Settings["DPI"]?.Value ||
+                         ((string)this.InColor.SelectedValue) != configuration.AppSettings.Settings["InColor"]?.Value ||
+                         this.SavePath.Text != configuration.AppSettings.Settings["SavePath"]?.Value
                        )
                     {
                         if (MessageBox.Show("Nastavenia boli zmenené. Chcete uložiť nastavenia?", "Nastavenia", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
