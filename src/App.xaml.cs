@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using System.IO.Ports;
 
 using ISSAMO.Core;
 using ISSAMO.Core.IPC.Console;
