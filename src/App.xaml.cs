@@ -210,9 +210,9 @@ namespace SAMOScan
             }
         }
 
-        private void SendProcessMessage(ConsoleCOMMessage command)
+        private void SendProcessMessage(ConsoleCOMMessage message)
         {
-            System.Console.WriteLine(command.Serialize());
+            System.Console.WriteLine(message.Serialize());
         }
 
         /// <summary>
